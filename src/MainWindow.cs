@@ -80,7 +80,11 @@ namespace UniqueTable
             string inputFile = this.textBoxInputFile.Text;
             string outputFile = this.textBoxOutputFile.Text;
             string columnSeparator = this.textBoxColumnSeparator.Text;
-            int uniqueColumnIndex = int.Parse(this.textBoxUniqueColumnIndex.Text);
+            if (!int.TryParse(this.textBoxUniqueColumnIndex.Text, out int uniqueColumnIndex))
+            {
+                MessageBox.Show("Please enter unique column index!", "Unique Table", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             string uniqueValueSeparator = this.textBoxUniqueValueSeparator.Text;
             bool trimColumnValues = this.checkBoxTrimColumnValues.IsChecked.Value;
             string valueRangePattern = (string)this.comboBoxValueRangePattern.SelectedValue;
@@ -91,64 +95,72 @@ namespace UniqueTable
                 return;
             }
 
-            using (StreamReader sr = new StreamReader(inputFile, Encoding.Default))
+            try
             {
-                using (StreamWriter sw = new StreamWriter(outputFile, false, Encoding.Default))
+                using (StreamReader sr = new StreamReader(inputFile, Encoding.Default))
                 {
-                    string line;
-                    long lineNo = 0;
-                    while ((line = sr.ReadLine()) != null)
+                    using (StreamWriter sw = new StreamWriter(outputFile, false, Encoding.Default))
                     {
-                        ++lineNo;
-                        string[] columns = Regex.Split(line, columnSeparator);
-
-                        if (uniqueColumnIndex >= columns.Length)
+                        string line;
+                        long lineNo = 0;
+                        while ((line = sr.ReadLine()) != null)
                         {
-                            MessageBox.Show(String.Format("Invalid line#{0} format! UID({1}) vs NumberOfColumns({2})", lineNo, uniqueColumnIndex, columns.Length), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
-                            return;
-                        }
+                            ++lineNo;
+                            string[] columns = Regex.Split(line, columnSeparator);
 
-                        List<string> uniqueValues = new List<string>(Regex.Split(columns[uniqueColumnIndex], uniqueValueSeparator));
-
-                        if (!String.IsNullOrEmpty(valueRangePattern))
-                        {
-                            string[] pattern = valueRangePattern.Split('|');
-                            int startIndex = pattern[1].IndexOf('T');
-                            int startingIndex = pattern[1].IndexOf('S');
-                            int endingIndex = pattern[1].IndexOf('E');
-                            foreach (string item in uniqueValues.ToList())
+                            if (uniqueColumnIndex >= columns.Length)
                             {
-                                Match m = Regex.Match(item, pattern[0]);
-                                if (m.Success && m.Groups.Count == pattern[1].Length + 1)
+                                MessageBox.Show(String.Format("Invalid line#{0} format! UID({1}) vs NumberOfColumns({2})", lineNo, uniqueColumnIndex, columns.Length), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                                return;
+                            }
+
+                            List<string> uniqueValues = new List<string>(Regex.Split(columns[uniqueColumnIndex], uniqueValueSeparator));
+
+                            if (!String.IsNullOrEmpty(valueRangePattern))
+                            {
+                                string[] pattern = valueRangePattern.Split('|');
+                                int startIndex = pattern[1].IndexOf('T');
+                                int startingIndex = pattern[1].IndexOf('S');
+                                int endingIndex = pattern[1].IndexOf('E');
+                                foreach (string item in uniqueValues.ToList())
                                 {
-                                    if (!m.Groups.Cast<Group>().Any(g => String.IsNullOrEmpty(g.Value)))
+                                    Match m = Regex.Match(item, pattern[0]);
+                                    if (m.Success && m.Groups.Count == pattern[1].Length + 1)
                                     {
-                                        string text = m.Groups[startIndex + 1].Value;
-                                        int starting = int.Parse(m.Groups[startingIndex + 1].Value);
-                                        int ending = int.Parse(m.Groups[endingIndex + 1].Value);
-
-                                        List<string> list = new List<string>();
-                                        for (int i = starting; i <= ending; ++i)
+                                        if (!m.Groups.Cast<Group>().Any(g => String.IsNullOrEmpty(g.Value)))
                                         {
-                                            list.Add(text + i.ToString());
-                                        }
+                                            string text = m.Groups[startIndex + 1].Value;
+                                            int starting = int.Parse(m.Groups[startingIndex + 1].Value);
+                                            int ending = int.Parse(m.Groups[endingIndex + 1].Value);
 
-                                        int itemIndex = uniqueValues.IndexOf(item);
-                                        uniqueValues.RemoveAt(itemIndex);
-                                        uniqueValues.InsertRange(itemIndex, list);
+                                            List<string> list = new List<string>();
+                                            for (int i = starting; i <= ending; ++i)
+                                            {
+                                                list.Add(text + i.ToString());
+                                            }
+
+                                            int itemIndex = uniqueValues.IndexOf(item);
+                                            uniqueValues.RemoveAt(itemIndex);
+                                            uniqueValues.InsertRange(itemIndex, list);
+                                        }
                                     }
                                 }
                             }
-                        }
 
-                        foreach (string uv in uniqueValues)
-                        {
-                            columns[uniqueColumnIndex] = uv;
+                            foreach (string uv in uniqueValues)
+                            {
+                                columns[uniqueColumnIndex] = uv;
 
-                            sw.WriteLine(String.Join(Regex.Unescape(columnSeparator), trimColumnValues ? columns.Select(x => x.Trim()) : columns));
+                                sw.WriteLine(String.Join(Regex.Unescape(columnSeparator), trimColumnValues ? columns.Select(x => x.Trim()) : columns));
+                            }
                         }
                     }
                 }
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is ArgumentException || ex is NotSupportedException)
+            {
+                MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
 
             MessageBox.Show("Output file is saved", "Unique Table", MessageBoxButton.OK, MessageBoxImage.Information);
