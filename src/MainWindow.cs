@@ -119,7 +119,7 @@ namespace UniqueTable
                             if (!String.IsNullOrEmpty(valueRangePattern))
                             {
                                 string[] pattern = valueRangePattern.Split('|');
-                                int startIndex = pattern[1].IndexOf('T');
+                                int textIndex = pattern[1].IndexOf('T');
                                 int startingIndex = pattern[1].IndexOf('S');
                                 int endingIndex = pattern[1].IndexOf('E');
                                 foreach (string item in uniqueValues.ToList())
@@ -129,7 +129,7 @@ namespace UniqueTable
                                     {
                                         if (!m.Groups.Cast<Group>().Any(g => String.IsNullOrEmpty(g.Value)))
                                         {
-                                            string text = m.Groups[startIndex + 1].Value;
+                                            string text = m.Groups[textIndex + 1].Value;
                                             int starting = int.Parse(m.Groups[startingIndex + 1].Value);
                                             int ending = int.Parse(m.Groups[endingIndex + 1].Value);
 
