@@ -13,7 +13,7 @@ using UniqueTable.Properties;
 namespace UniqueTable
 {
     /// <summary>
-    /// MainWindow.xaml 
+    /// MainWindow.xaml の相互作用ロジック
     /// </summary>
     public partial class MainWindow : Window
     {
